@@ -237,8 +237,7 @@ namespace OutlookConverter
 			{
 				// A new wrapper is created per item, and all properties below are read through it
 				// rather than from item.
-				System.Type appointmentItemType = Type.GetTypeFromProgID("vCAPol.vCAPSafeAppointmentItem");
-				Redemption.SafeAppointmentItem appointment = (Redemption.SafeAppointmentItem)Activator.CreateInstance(appointmentItemType);
+				Redemption.SafeAppointmentItem appointment = (Redemption.SafeAppointmentItem)Microsoft.VisualBasic.Interaction.CreateObject("vCAPol.vCAPSafeAppointmentItem", "");
 				appointment.Item = item;
 
                 log.WriteLine("Got safe appointment through redemption");
@@ -366,8 +365,7 @@ namespace OutlookConverter
 			string recipient = this.recipientAddress.Text;
 
 			Outlook.MailItem mailItem = (Outlook.MailItem)app.CreateItem(Outlook.OlItemType.olMailItem);
-			System.Type mailItemType = Type.GetTypeFromProgID("vCAPol.vCAPSafeMailItem");
-			Redemption.SafeMailItem safeMailItem = (Redemption.SafeMailItem)Activator.CreateInstance(mailItemType);
+			Redemption.SafeMailItem safeMailItem = (Redemption.SafeMailItem)Microsoft.VisualBasic.Interaction.CreateObject("vCAPol.vCAPSafeMailItem", "");
 			safeMailItem.Item = mailItem;
 			safeMailItem.Recipients.Add(recipient);
 			SetPropValue(safeMailItem, "Subject", "Outlook calendar data for vCAP import");
@@ -394,7 +392,7 @@ namespace OutlookConverter
 			try
 			{
 				Type safeAppointmentItemType = item.GetType();
-				return safeAppointmentItemType.InvokeMember(propertyName, BindingFlags.GetProperty | BindingFlags.GetField | BindingFlags.Public, null, item, args);
+				return safeAppointmentItemType.InvokeMember(propertyName, BindingFlags.GetProperty | BindingFlags.GetField | BindingFlags.Public | BindingFlags.Instance, null, item, args);
 			}
 			catch (System.SystemException Ex)
 			{
@@ -410,7 +408,7 @@ namespace OutlookConverter
 				object[] parameter = new object[1];
 				parameter[0] = propertyValue;
 				Type safeAppointmentItemType = item.GetType();
-				safeAppointmentItemType.InvokeMember(propertyName, BindingFlags.SetProperty | BindingFlags.SetField | BindingFlags.Public, null, item, parameter);
+				safeAppointmentItemType.InvokeMember(propertyName, BindingFlags.SetProperty | BindingFlags.SetField | BindingFlags.Public | BindingFlags.Instance, null, item, parameter);
 			}
 			catch (System.SystemException Ex)
 			{
