@@ -287,13 +287,13 @@ namespace OutlookConverter
                 {
                     log.WriteLine("Detected location");
                     log.Flush();
-					file.WriteLine(WrapText("LOCATION:" + (string)GetPropValue(appointment, "Location")));
+					file.WriteLine(WrapText(EscapeCharsFor2445("LOCATION:" + (string)GetPropValue(appointment, "Location"))));
                 }
 
                 log.WriteLine("Written location");
                 log.Flush();
 
-				file.WriteLine(WrapText("SUMMARY:" + (string)GetPropValue(appointment, "Subject")));
+				file.WriteLine(WrapText(EscapeCharsFor2445("SUMMARY:" + (string)GetPropValue(appointment, "Subject"))));
 
                 log.WriteLine("Written summary");
                 log.Flush();
@@ -417,15 +417,17 @@ namespace OutlookConverter
 		}
 
 		/// <summary>
-		/// Line feeds become a literal \n and carriage returns are dropped, so "a,b\r\nc" becomes
-		/// "a\,b\nc". Commas are escaped, and the "DESCRIPTION:" prefix has none of these
-		/// characters.
+		/// Backslashes are doubled, line feeds become a literal \n and carriage returns are dropped,
+		/// so "a,b\r\nc" becomes "a\,b\nc". Commas and semicolons are escaped, and the property
+		/// prefixes such as "DESCRIPTION:" have none of these characters.
 		/// </summary>
 		private string EscapeCharsFor2445(string text)
 		{
+			text = text.Replace("\\", "\\\\");
 			text = text.Replace("\n", "\\n");
 			text = text.Replace("\r", "");
 			text = text.Replace(",", "\\,");
+			text = text.Replace(";", "\\;");
 			return text;
 		}
 
@@ -446,7 +448,8 @@ namespace OutlookConverter
 				{
 					ret += ";UNTIL=" + FormatICalDateTime(pattern.PatternEndDate);
 					// Raises a midnight end date to the last second of that day, so "...T000000"
-					// becomes "...T235959". Only the daily branch does this.
+					// becomes "...T235959" and an occurrence later on that day is kept. The other
+					// branches raise their end dates the same way.
 					ret = ret.Replace("T000000", "T235959");
 				}
 
@@ -456,7 +459,7 @@ namespace OutlookConverter
 			{
 				ret += "FREQ=MONTHLY";
 				if (!pattern.NoEndDate)
-					ret += ";UNTIL=" + FormatICalDateTime(pattern.PatternEndDate);
+					ret += ";UNTIL=" + FormatICalDateTime(pattern.PatternEndDate).Replace("T000000", "T235959");
 				ret += ";INTERVAL=" + pattern.Interval;
 				ret += ";BYMONTHDAY=" + pattern.DayOfMonth;
 			}
@@ -464,7 +467,7 @@ namespace OutlookConverter
 			{
 				ret += "FREQ=MONTHLY";
 				if (!pattern.NoEndDate)
-					ret += ";UNTIL=" + FormatICalDateTime(pattern.PatternEndDate);
+					ret += ";UNTIL=" + FormatICalDateTime(pattern.PatternEndDate).Replace("T000000", "T235959");
 				ret += ";INTERVAL=" + pattern.Interval;
 				// The nth-weekday form prefixes each day with its week, e.g. instance 2 on Tuesday
 				// gives "2TU".
@@ -474,7 +477,7 @@ namespace OutlookConverter
 			{
 				ret += "FREQ=WEEKLY";
 				if (!pattern.NoEndDate)
-					ret += ";UNTIL=" + FormatICalDateTime(pattern.PatternEndDate);
+					ret += ";UNTIL=" + FormatICalDateTime(pattern.PatternEndDate).Replace("T000000", "T235959");
 				ret += ";INTERVAL=" + pattern.Interval;
 				ret += ";BYDAY=" + DaysOfWeek("", pattern);
 			}
@@ -482,16 +485,17 @@ namespace OutlookConverter
 			{
 				ret += "FREQ=YEARLY";
 				if (!pattern.NoEndDate)
-					ret += ";UNTIL=" + FormatICalDateTime(pattern.PatternEndDate);
+					ret += ";UNTIL=" + FormatICalDateTime(pattern.PatternEndDate).Replace("T000000", "T235959");
 				// Yearly rules are always written with INTERVAL=1.
 				ret += ";INTERVAL=1";
-				ret += ";BYDAY=" + DaysOfWeek("", pattern);
+				ret += ";BYMONTH=" + MonthNum((pattern.MonthOfYear).ToString());
+				ret += ";BYMONTHDAY=" + pattern.DayOfMonth;
 			}
 			else if (pattern.RecurrenceType == Outlook.OlRecurrenceType.olRecursYearNth)
 			{
 				ret += "FREQ=YEARLY";
 				if (!pattern.NoEndDate)
-					ret += ";UNTIL=" + FormatICalDateTime(pattern.PatternEndDate);
+					ret += ";UNTIL=" + FormatICalDateTime(pattern.PatternEndDate).Replace("T000000", "T235959");
 				// MonthOfYear is numeric, so its string form takes MonthNum's integer branch.
 				ret += ";BYMONTH=" + MonthNum((pattern.MonthOfYear).ToString());
 				ret += ";BYDAY=" + DaysOfWeek(WeekNum(pattern.Instance), pattern);

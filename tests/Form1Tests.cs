@@ -131,9 +131,11 @@ public class Form1Tests
 	[InlineData(OlRecurrenceType.olRecursDaily, false, 2, 0, 0, (OlDaysOfWeek)0, 0, "RRULE:FREQ=DAILY;UNTIL=20270131T235959;INTERVAL=2")]
 	[InlineData(OlRecurrenceType.olRecursMonthly, true, 1, 15, 0, (OlDaysOfWeek)0, 0, "RRULE:FREQ=MONTHLY;INTERVAL=1;BYMONTHDAY=15")]
 	[InlineData(OlRecurrenceType.olRecursMonthNth, false, 1, 0, 5, OlDaysOfWeek.olMonday | OlDaysOfWeek.olFriday, 0,
-		"RRULE:FREQ=MONTHLY;UNTIL=20270131T000000;INTERVAL=1;BYDAY=-1MO,-1FR")]
+		"RRULE:FREQ=MONTHLY;UNTIL=20270131T235959;INTERVAL=1;BYDAY=-1MO,-1FR")]
 	[InlineData(OlRecurrenceType.olRecursWeekly, true, 2, 0, 0, OlDaysOfWeek.olSunday | OlDaysOfWeek.olTuesday, 0,
 		"RRULE:FREQ=WEEKLY;INTERVAL=2;BYDAY=TU,SU")]
+	[InlineData(OlRecurrenceType.olRecursYearly, false, 1, 15, 0, (OlDaysOfWeek)0, 3,
+		"RRULE:FREQ=YEARLY;UNTIL=20270131T235959;INTERVAL=1;BYMONTH=3;BYMONTHDAY=15")]
 	[InlineData(OlRecurrenceType.olRecursYearNth, true, 1, 0, 2, OlDaysOfWeek.olSunday, 3, "RRULE:FREQ=YEARLY;BYMONTH=3;BYDAY=2SU")]
 	public void RecurrenceRules(OlRecurrenceType type, bool noEndDate, int interval, int dayOfMonth, int instance,
 		OlDaysOfWeek days, int month, string rule)
