@@ -79,7 +79,7 @@ namespace OutlookConverter
             this.sendButton.Size = new System.Drawing.Size(88, 24);
             this.sendButton.TabIndex = 0;
             this.sendButton.Text = "Send Calendar";
-            this.sendButton.Click += new System.EventHandler(this.button1_Click);
+            this.sendButton.Click += new System.EventHandler(this.sendButton_Click);
             // 
             // recipientAddress
             // 
@@ -189,7 +189,7 @@ namespace OutlookConverter
             log.Close();
 		}
 
-		private void button1_Click(object sender, System.EventArgs e)
+		private void sendButton_Click(object sender, System.EventArgs e)
 		{
             // Every log line is flushed at once, so the last step reached stays on disk if a later
             // COM call throws.

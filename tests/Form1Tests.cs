@@ -91,7 +91,7 @@ public class Form1Tests
 			"<LastModificationTime>2026-12-02T08:00:00</LastModificationTime><Recurrence><RecurrenceType>olRecursWeekly</RecurrenceType>" +
 			"<NoEndDate>true</NoEndDate><DayOfWeekMask>olTuesday</DayOfWeekMask></Recurrence></AppointmentItem>");
 
-		Click("button1_Click", "recipientAddress", "vcap@example.org");
+		Click("sendButton_Click", "recipientAddress", "vcap@example.org");
 
 		string ics = File.ReadAllText(Path.Combine(dir, "outlook.ics"));
 		Assert.Equal(new[] {
