@@ -322,9 +322,9 @@ namespace OutlookConverter
                 log.WriteLine("Written class");
                 log.Flush();
 
-                string description_test = (string)GetPropValue(appointment, "Body");
+                string description = (string)GetPropValue(appointment, "Body");
 
-				if (description_test != null && description_test.Length > 0)
+				if (description != null && description.Length > 0)
                 {
                     log.WriteLine("Detected non-empty description");
                     log.Flush();
@@ -391,8 +391,8 @@ namespace OutlookConverter
 			object[] args = new object[0];
 			try
 			{
-				Type safeAppointmentItemType = item.GetType();
-				return safeAppointmentItemType.InvokeMember(propertyName, BindingFlags.GetProperty | BindingFlags.GetField | BindingFlags.Public | BindingFlags.Instance, null, item, args);
+				Type itemType = item.GetType();
+				return itemType.InvokeMember(propertyName, BindingFlags.GetProperty | BindingFlags.GetField | BindingFlags.Public | BindingFlags.Instance, null, item, args);
 			}
 			catch (System.SystemException Ex)
 			{
@@ -407,8 +407,8 @@ namespace OutlookConverter
 			{
 				object[] parameter = new object[1];
 				parameter[0] = propertyValue;
-				Type safeAppointmentItemType = item.GetType();
-				safeAppointmentItemType.InvokeMember(propertyName, BindingFlags.SetProperty | BindingFlags.SetField | BindingFlags.Public | BindingFlags.Instance, null, item, parameter);
+				Type itemType = item.GetType();
+				itemType.InvokeMember(propertyName, BindingFlags.SetProperty | BindingFlags.SetField | BindingFlags.Public | BindingFlags.Instance, null, item, parameter);
 			}
 			catch (System.SystemException Ex)
 			{
