@@ -446,11 +446,7 @@ namespace OutlookConverter
 				ret += "FREQ=DAILY";
 				if (!pattern.NoEndDate)
 				{
-					ret += ";UNTIL=" + FormatICalDateTime(pattern.PatternEndDate);
-					// Raises a midnight end date to the last second of that day, so "...T000000"
-					// becomes "...T235959" and an occurrence later on that day is kept. The other
-					// branches raise their end dates the same way.
-					ret = ret.Replace("T000000", "T235959");
+					ret += ";UNTIL=" + FormatICalUntil(pattern.PatternEndDate);
 				}
 
 				ret += ";INTERVAL=" + pattern.Interval;
@@ -459,7 +455,7 @@ namespace OutlookConverter
 			{
 				ret += "FREQ=MONTHLY";
 				if (!pattern.NoEndDate)
-					ret += ";UNTIL=" + FormatICalDateTime(pattern.PatternEndDate).Replace("T000000", "T235959");
+					ret += ";UNTIL=" + FormatICalUntil(pattern.PatternEndDate);
 				ret += ";INTERVAL=" + pattern.Interval;
 				ret += ";BYMONTHDAY=" + pattern.DayOfMonth;
 			}
@@ -467,7 +463,7 @@ namespace OutlookConverter
 			{
 				ret += "FREQ=MONTHLY";
 				if (!pattern.NoEndDate)
-					ret += ";UNTIL=" + FormatICalDateTime(pattern.PatternEndDate).Replace("T000000", "T235959");
+					ret += ";UNTIL=" + FormatICalUntil(pattern.PatternEndDate);
 				ret += ";INTERVAL=" + pattern.Interval;
 				// The nth-weekday form prefixes each day with its week, e.g. instance 2 on Tuesday
 				// gives "2TU".
@@ -477,7 +473,7 @@ namespace OutlookConverter
 			{
 				ret += "FREQ=WEEKLY";
 				if (!pattern.NoEndDate)
-					ret += ";UNTIL=" + FormatICalDateTime(pattern.PatternEndDate).Replace("T000000", "T235959");
+					ret += ";UNTIL=" + FormatICalUntil(pattern.PatternEndDate);
 				ret += ";INTERVAL=" + pattern.Interval;
 				ret += ";BYDAY=" + DaysOfWeek("", pattern);
 			}
@@ -485,7 +481,7 @@ namespace OutlookConverter
 			{
 				ret += "FREQ=YEARLY";
 				if (!pattern.NoEndDate)
-					ret += ";UNTIL=" + FormatICalDateTime(pattern.PatternEndDate).Replace("T000000", "T235959");
+					ret += ";UNTIL=" + FormatICalUntil(pattern.PatternEndDate);
 				// Yearly rules are always written with INTERVAL=1.
 				ret += ";INTERVAL=1";
 				ret += ";BYMONTH=" + MonthNum((pattern.MonthOfYear).ToString());
@@ -495,7 +491,7 @@ namespace OutlookConverter
 			{
 				ret += "FREQ=YEARLY";
 				if (!pattern.NoEndDate)
-					ret += ";UNTIL=" + FormatICalDateTime(pattern.PatternEndDate).Replace("T000000", "T235959");
+					ret += ";UNTIL=" + FormatICalUntil(pattern.PatternEndDate);
 				// MonthOfYear is numeric, so its string form takes MonthNum's integer branch.
 				ret += ";BYMONTH=" + MonthNum((pattern.MonthOfYear).ToString());
 				ret += ";BYDAY=" + DaysOfWeek(WeekNum(pattern.Instance), pattern);
@@ -624,6 +620,15 @@ namespace OutlookConverter
 		private string FormatICalDateTime(DateTime dateTime)
 		{
 			return dateTime.ToString("yyyyMMdd'T'HHmmss");
+		}
+
+		/// <summary>
+		/// Raises a midnight end date to the last second of that day, so "...T000000" becomes
+		/// "...T235959" and an occurrence later on that day is kept.
+		/// </summary>
+		private string FormatICalUntil(DateTime endDate)
+		{
+			return FormatICalDateTime(endDate).Replace("T000000", "T235959");
 		}
 
 		private void installButton_Click(object sender, System.EventArgs e)
